@@ -1,0 +1,30 @@
+namespace AssistantSecurityValmeTec.Properties
+{
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default
+        {
+            get
+            {
+                return defaultInstance;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool AUDIO
+        {
+            get
+            {
+                return ((bool)(this["AUDIO"]));
+            }
+            set
+            {
+                this["AUDIO"] = value;
+            }
+        }
+    }
+}
