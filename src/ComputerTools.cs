@@ -146,15 +146,15 @@ namespace AssistantSecurityValmeTec
         public static void Accelerate(UserRequestMessage accelerateMessage)
         {
             // Files are removed before directories, and each directory is removed recursively.
-            // Every entry is reported before its delete, so the report lists it even when the
-            // delete fails and is silently skipped.
+            // Every entry is reported after its delete, so an entry whose delete fails is
+            // silently skipped and not listed.
             DirectoryInfo rootDir = new DirectoryInfo(Path.GetTempPath());
             foreach (FileInfo file in rootDir.GetFiles())
             {
                 try
                 {
-                    accelerateMessage.Invoke("清理:" + file);
                     file.Delete();
+                    accelerateMessage.Invoke("清理:" + file);
                 }
                 catch
                 {
@@ -165,8 +165,8 @@ namespace AssistantSecurityValmeTec
             {
                 try
                 {
-                    accelerateMessage.Invoke("清理:" + dir);
                     dir.Delete(true);
+                    accelerateMessage.Invoke("清理:" + dir);
                 }
                 catch
                 {
@@ -192,8 +192,8 @@ namespace AssistantSecurityValmeTec
                 // process and moves on.
                 try
                 {
-                    accelerateMessage.Invoke("成功清理:"+proc.ProcessName);
                     int result=EmptyWorkingSet(proc.Handle);
+                    accelerateMessage.Invoke("成功清理:"+proc.ProcessName);
                 }
                 catch { accelerateMessage.Invoke("异常清理:" + proc.ProcessName); }
             }
