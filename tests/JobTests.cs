@@ -98,10 +98,8 @@ namespace AssistantSecurityValmeTec
         [Fact]
         public void PlayAuduPlaysOnlyWhenAudioIsOn()
         {
-            MemoryStream sound = new MemoryStream();
-            typeof(ConfigSysTools).Assembly.GetManifestResourceStream("AssistantSecurityValmeTec.finish.wav").CopyTo(sound);
+            Stream sound = typeof(ConfigSysTools).Assembly.GetManifestResourceStream("AssistantSecurityValmeTec.finish.wav");
 
-            sound.Position = 0;
             Settings.Default.AUDIO = false;
             ConfigSysTools.PlayAudu(sound);
             Assert.False(SpinWait.SpinUntil(() => sound.Position > 0, 1000));
