@@ -37,7 +37,9 @@ namespace AssistantSecurityValmeTec
         public static void CleanRubbish(UserRequestMessage accelerateMessage)
         {
             accelerateMessage.Invoke("正在清除系统垃圾文件 请稍等......");
+            // systemdrive holds only the drive, such as "C:"; the separator makes it the drive's root.
             string user = Environment.GetEnvironmentVariable("systemdrive");
+            if (user != null) user += "\\";
             string us = Environment.GetEnvironmentVariable("userprofile");
 
             // These six passes are outside any try, so an exception from GetFiles ends the whole
@@ -52,7 +54,7 @@ namespace AssistantSecurityValmeTec
             // next.
             try
             {
-                string result = user + "\\recycled\\";
+                string result = user + "recycled\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
@@ -188,14 +190,15 @@ namespace AssistantSecurityValmeTec
             GC.WaitForPendingFinalizers();
             foreach (Process proc in Process.GetProcesses())
             {
-                // Handle throws for processes that cannot be opened. The catch reports that
-                // process and moves on.
+                // Handle throws for processes that cannot be opened, and EmptyWorkingSet returns 0
+                // when it fails. Both are reported as 异常清理 and the loop moves on.
                 try
                 {
                     int result=EmptyWorkingSet(proc.Handle);
-                    accelerateMessage.Invoke("成功清理:"+proc.ProcessName);
+                    accelerateMessage.Invoke((result != 0 ? "成功清理:" : "异常清理:") + proc.ProcessName);
                 }
                 catch { accelerateMessage.Invoke("异常清理:" + proc.ProcessName); }
+                proc.Dispose();
             }
         }
     }

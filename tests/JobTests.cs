@@ -79,7 +79,8 @@ namespace AssistantSecurityValmeTec
 
             Assert.All(junk, path => Assert.False(File.Exists(path), path));
             Assert.All(kept, path => Assert.True(File.Exists(path), path));
-            Assert.Contains("/def/*.tmp /def/s/" + junk[0], messages);
+            // systemdrive is searched as the drive's root, with a separator after it.
+            Assert.Contains(messages, m => m.StartsWith("/def/*.tmp /def/s/" + drive + "\\") && m.EndsWith("a.tmp"));
             Assert.Contains("/def/*.bak /def/s/" + junk[5], messages);
             Assert.Equal("清除系统垃圾完成", messages.Last());
 
