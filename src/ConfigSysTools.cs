@@ -6,7 +6,7 @@ namespace AssistantSecurityValmeTec
 {
     class ConfigSysTools
     {
-        public static void PlayAudu(Stream stream)
+        public static void PlayAudio(Stream stream)
         {
             // Sound is played only when the AUDIO user setting is true.
             if(Settings.Default.AUDIO)

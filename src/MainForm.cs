@@ -44,7 +44,7 @@ namespace AssistantSecurityValmeTec
                 {
                     ShowMessage(ex.Message);
                 }
-                ConfigSysTools.PlayAudu(GetType().Assembly.GetManifestResourceStream("AssistantSecurityValmeTec.finish.wav"));
+                ConfigSysTools.PlayAudio(GetType().Assembly.GetManifestResourceStream("AssistantSecurityValmeTec.finish.wav"));
             });
             toolPanel.Controls.Add(button);
         }

@@ -97,16 +97,16 @@ namespace AssistantSecurityValmeTec
         }
 
         [Fact]
-        public void PlayAuduPlaysOnlyWhenAudioIsOn()
+        public void PlayAudioPlaysOnlyWhenAudioIsOn()
         {
             Stream sound = typeof(ConfigSysTools).Assembly.GetManifestResourceStream("AssistantSecurityValmeTec.finish.wav");
 
             Settings.Default.AUDIO = false;
-            ConfigSysTools.PlayAudu(sound);
+            ConfigSysTools.PlayAudio(sound);
             Assert.False(SpinWait.SpinUntil(() => sound.Position > 0, 1000));
 
             Settings.Default.AUDIO = true;
-            ConfigSysTools.PlayAudu(sound);
+            ConfigSysTools.PlayAudio(sound);
             Assert.True(SpinWait.SpinUntil(() => sound.Position == sound.Length, 5000));
         }
 
