@@ -38,23 +38,23 @@ namespace AssistantSecurityValmeTec
         {
             accelerateMessage.Invoke("正在清除系统垃圾文件 请稍等......");
             // systemdrive holds only the drive, such as "C:"; the separator makes it the drive's root.
-            string user = Environment.GetEnvironmentVariable("systemdrive");
-            if (user != null) user += "\\";
-            string us = Environment.GetEnvironmentVariable("userprofile");
+            string systemDrive = Environment.GetEnvironmentVariable("systemdrive");
+            if (systemDrive != null) systemDrive += "\\";
+            string userProfile = Environment.GetEnvironmentVariable("userprofile");
 
             // These six passes are outside any try, so an exception from GetFiles ends the whole
             // method.
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.tmp",user));
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*._mp", user));
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.log", user));
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.gid", user));
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.chk", user));
-            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.old", user));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.tmp",systemDrive));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*._mp", systemDrive));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.log", systemDrive));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.gid", systemDrive));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.chk", systemDrive));
+            accelerateMessage.Invoke(DeleteFileSpecifiedType("*.old", systemDrive));
             // Each folder has its own try and error code, so one failing folder does not stop the
             // next.
             try
             {
-                string result = user + "recycled\\";
+                string result = systemDrive + "recycled\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
@@ -63,7 +63,7 @@ namespace AssistantSecurityValmeTec
 
             try
             {
-                string result = us + "\\cookies\\";
+                string result = userProfile + "\\cookies\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
@@ -72,7 +72,7 @@ namespace AssistantSecurityValmeTec
 
             try
             {
-                string result = us + "\\recent\\";
+                string result = userProfile + "\\recent\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
@@ -80,7 +80,7 @@ namespace AssistantSecurityValmeTec
             }
             try
             {
-                string result = us + "\\Local Settings\\Temporary Internet Files\\";
+                string result = userProfile + "\\Local Settings\\Temporary Internet Files\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
@@ -88,14 +88,14 @@ namespace AssistantSecurityValmeTec
             }
             try
             {
-                string result = us + "\\Local Settings\\Temp\\";
+                string result = userProfile + "\\Local Settings\\Temp\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch{
                 accelerateMessage.Invoke("error 0x1003");
             }
             try
             {
-                string result = us + "\\AppData\\Local\\Temp\\";
+                string result = userProfile + "\\AppData\\Local\\Temp\\";
                 if (Directory.Exists(result)) accelerateMessage.Invoke(DeleteFileSpecifiedType("*.*", result));
             }catch
             {
